@@ -14,6 +14,7 @@ using WebKit.Interop;
 using Newtonsoft.Json;
 using SimPlates.Utilities;
 using SimPlatesUltra.Core;
+using SimPlatesUltra.Core.Model;
 using SimPlatesUltra.Core.Utilities.Unlock;
 using SimPlatesUltra.Properties;
 using SimPlatesUltra.Utilities;

@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 
 using SimPlates;
 using SimPlates.Utilities;
+using SimPlatesUltra.Core.Model;
 using SimPlatesUltra.Core.Utilities.Unlock;
 
 

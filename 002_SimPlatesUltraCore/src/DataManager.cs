@@ -6,6 +6,7 @@ using SimPlates;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using SimPlatesUltra.Core.Model;
 using SimPlatesUltra.Core.Utilities;
 using SimPlatesUltra.Core.Utilities.Unlock;
 

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Net;
 using SimPlates.Utilities;
+using SimPlatesUltra.Core.Model;
 
 
 namespace SimPlatesUltra.Core

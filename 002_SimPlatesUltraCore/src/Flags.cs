@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Web;
-using com.ixlevan.business;
-using virtualclasses;
+using SimPlatesUltra.Core.Model;
 using Vici.CoolStorage;
 
 namespace SimPlatesUltra.Core
@@ -59,8 +58,8 @@ namespace SimPlatesUltra.Core
         {
             switch (pSelectedMenuItem)
             {
-                case ViewNames.ViewPlates:
-                    if (SimPlatesHelper.CountryList == CountryListOptions.AllCountries)
+                case ViewNames.PLATES:
+                    if (SimPlatesHelper.CountryList == CountryListOptions.COUNTRIESALFABET)
                     {
                         baseSqlQuery = "SELECT * FROM Country_Flag WHERE Country_Flag.hasPlates=1  ORDER BY Country_Flag.FileName";
                     }
@@ -77,8 +76,8 @@ namespace SimPlatesUltra.Core
                     
                     break;
                 
-                case ViewNames.NavaidInfo:
-                    if (SimPlatesHelper.CountryList == CountryListOptions.AllCountries)
+                case ViewNames.NAVAIDINFO:
+                    if (SimPlatesHelper.CountryList == CountryListOptions.COUNTRIESALFABET)
                     {
                         baseSqlQuery = "SELECT * FROM Country_Flag WHERE Country_Flag.hasNavaids=1 ORDER BY Country_Flag.FileName";
                     }
@@ -89,8 +88,8 @@ namespace SimPlatesUltra.Core
                              " ORDER BY ViewCount DESC, cou2";
                     }
                     break;
-                case ViewNames.AirportInfo:
-                    if (SimPlatesHelper.CountryList == CountryListOptions.AllCountries)
+                case ViewNames.AIRPORTINFO:
+                    if (SimPlatesHelper.CountryList == CountryListOptions.COUNTRIESALFABET)
                     {
                         // Only three columns are selected here, so fields such as bUS stay at
                         // their defaults for this view.
@@ -166,7 +165,7 @@ namespace SimPlatesUltra.Core
             mListEntry.Add(NorthMacedoniaFlag);
 
             //if the combo box is in recent mode, we need to have order of the countries:
-            if (SimPlatesHelper.CountryList == CountryListOptions.Recent)
+            if (SimPlatesHelper.CountryList == CountryListOptions.COUNTRIESRECENT)
             {
                 // Sorting must come after the synthetic flags are added so they get the same id
                 // handling.

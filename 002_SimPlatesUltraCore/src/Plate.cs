@@ -1,6 +1,4 @@
 using System;
-using com.ixlevan.business;
-using virtualclasses;
 using Vici.CoolStorage;
 
 namespace SimPlatesUltra.Core

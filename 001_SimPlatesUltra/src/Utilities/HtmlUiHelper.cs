@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SimPlatesUltra.Core;
+using SimPlatesUltra.Core.Model;
 using SimPlatesUltra.Core.Utilities.Unlock;
 
 namespace SimPlatesUltra.Utilities
