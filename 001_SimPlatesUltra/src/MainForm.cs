@@ -40,6 +40,7 @@ namespace SimPlatesUltra
         private bool isUnlockFormOpen;
         private bool isEmbeddedViewerOpen;
         private bool isExitConfirmActive;
+        private bool isExiting;
         private bool isStartupUpdateNotification;
         
         private Process pdfExternalViewer;
@@ -251,7 +252,14 @@ namespace SimPlatesUltra
 
         private void ExitApplication()
         {
-            Application.Exit();
+            // Application.Exit raises FormClosing, whose handler exits again; unlike .NET, Mono's
+            // Application.Exit has no guard against that re-entry.
+            if (!this.isExiting)
+            {
+                this.isExiting = true;
+                Application.Exit();
+                this.isExiting = false;
+            }
         }
 
         /// <summary>
