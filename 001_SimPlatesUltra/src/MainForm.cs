@@ -1513,6 +1513,8 @@ namespace SimPlatesUltra
             this.DisablePopup();
             this.ShowPopup(desc, downloadStatus, true, "window.open('MainMenu.htm', '_self');");
             UnlockManager.AppInfo.ResetVersionStringFromServer();
+            // The cached version box still names the old data version.
+            this.appInfoHtmlCache = null;
             this.RefreshAppInfo();
         }
 

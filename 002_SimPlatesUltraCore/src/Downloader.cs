@@ -221,6 +221,9 @@ namespace SimPlatesUltra.Core
                     DownloadFinishedHandler();
                     DownloadIndex = 0;
                     FilesToDownload.Clear();
+                    // The queue is done: a Cancel before the next Download must not be taken for
+                    // a finished file.
+                    currentProgressPercentage = 0;
                 }
             }
 

@@ -62,33 +62,44 @@ namespace SimPlatesUltra.Tests
         }
 
         /// <summary>
-        /// The running main window; Program.Main starts again on a new UI thread when the last
-        /// one has exited.
+        /// The running main window. Program.Main runs again when the last run has exited, on the
+        /// same UI thread: Mono's WinForms posts asynchronous completions to the first UI thread.
         /// </summary>
         public static MainForm Form
         {
             get
             {
-                MainForm form = MainForm.Instance;
-                if (form == null || form.IsDisposed || !form.IsHandleCreated || !alive)
+                if (!alive)
                 {
                     var started = MainForm.Instance;
-                    var thread = new Thread(() =>
+                    if (uiThread == null)
                     {
-                        alive = true;
-                        typeof(MainForm).Assembly.EntryPoint.Invoke(null, null);
-                        alive = false;
-                    });
-                    thread.SetApartmentState(ApartmentState.STA);
-                    thread.IsBackground = true;
-                    thread.Start();
-                    WaitFor(() => MainForm.Instance != started && MainForm.Instance.IsHandleCreated && MainForm.Instance.webBrowser.Url != null);
-                    form = MainForm.Instance;
+                        uiThread = new Thread(() =>
+                        {
+                            while (true)
+                            {
+                                alive = true;
+                                typeof(MainForm).Assembly.EntryPoint.Invoke(null, null);
+                                alive = false;
+                                startAgain.WaitOne();
+                            }
+                        });
+                        uiThread.SetApartmentState(ApartmentState.STA);
+                        uiThread.IsBackground = true;
+                        uiThread.Start();
+                    }
+                    else
+                    {
+                        startAgain.Set();
+                    }
+                    WaitFor(() => alive && MainForm.Instance != started && MainForm.Instance.IsHandleCreated && MainForm.Instance.webBrowser.Url != null);
                 }
-                return form;
+                return MainForm.Instance;
             }
         }
 
+        private static readonly AutoResetEvent startAgain = new AutoResetEvent(false);
+        private static Thread uiThread;
         private static volatile bool alive;
 
         public static bool IsRunning
@@ -158,16 +169,17 @@ namespace SimPlatesUltra.Tests
         public static JArray WaitForPageCall(string function, Func<JArray, bool> match = null)
         {
             JArray found = null;
-            WaitFor(() => (found = PageCalls().Where(c => c.Key == function && (match == null || match(c.Value))).Select(c => c.Value).FirstOrDefault()) != null);
+            WaitFor(() => (found = PageCalls().Where(c => c.Key == function && (match == null || match(c.Value))).Select(c => c.Value).FirstOrDefault()) != null,
+                () => "no " + function + " among: " + string.Join(" | ", PageCalls().Select(c => c.Key + c.Value.ToString(Formatting.None))));
             return found;
         }
 
-        public static void WaitFor(Func<bool> condition, int seconds = 20)
+        public static void WaitFor(Func<bool> condition, Func<string> describe = null)
         {
-            var end = DateTime.Now.AddSeconds(seconds);
+            var end = DateTime.Now.AddSeconds(20);
             while (!condition())
             {
-                Assert.True(DateTime.Now < end, "timed out");
+                Assert.True(DateTime.Now < end, "timed out: " + (describe == null ? "" : describe()));
                 Thread.Sleep(50);
             }
         }

@@ -134,7 +134,7 @@ namespace SimPlatesUltra.Tests
             App.Call("OnCountryClick", 10071, 0);
             App.ClearPageCalls();
             Assert.Null(App.Call("OnAirportClick", 10, 0));
-            Assert.Contains("only information for USA-HAWAII and ICELAND", (string)App.WaitForPageCall("showMessageBox")[1]);
+            App.WaitForPageCall("showMessageBox", a => ((string)a[1]).Contains("only information for USA-HAWAII and ICELAND"));
             Assert.DoesNotContain(App.PageCalls(), c => c.Key == "showEmbeddedViewer");
         }
 
@@ -153,7 +153,7 @@ namespace SimPlatesUltra.Tests
             Assert.Contains("BOVINGDON", App.Answer("OnCountryClick", Flags.UKId, 0));
             App.ClearPageCalls();
             App.Call("OnNavaidClick", 5);
-            Assert.Contains("only information for USA-HAWAII and ICELAND", (string)App.WaitForPageCall("showMessageBox")[1]);
+            App.WaitForPageCall("showMessageBox", a => ((string)a[1]).Contains("only information for USA-HAWAII and ICELAND"));
             Assert.DoesNotContain(App.PageCalls(), c => c.Key == "showEmbeddedViewer");
         }
     }

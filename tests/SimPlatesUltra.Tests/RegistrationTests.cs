@@ -125,7 +125,7 @@ namespace SimPlatesUltra.Tests
             App.Open("Update.htm");
 
             App.Call("OnDeleteAllClick");
-            var box = App.WaitForPageCall("showMessageBox");
+            var box = App.WaitForPageCall("showMessageBox", a => ((string)a[1]).Contains("delete all downloaded plates"));
             Assert.Equal("false", (string)box[2]);
             Assert.Equal("DeleteAllPlates();", (string)box[3]);
             Assert.True(Directory.Exists(ApplicationData.PlatesRootFolder));

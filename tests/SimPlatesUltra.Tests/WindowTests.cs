@@ -19,8 +19,7 @@ namespace SimPlatesUltra.Tests
 
             App.Call("ShowUserInfoBox");
 
-            var box = App.WaitForPageCall("showMessageBox");
-            Assert.Contains("Registered to :", (string)box[1]);
+            var box = App.WaitForPageCall("showMessageBox", a => ((string)a[1]).StartsWith("Registered to :"));
             Assert.Equal("true", (string)box[2]);
         }
 
@@ -65,14 +64,15 @@ namespace SimPlatesUltra.Tests
         public void ClosingTheWindowAsksFirstAndExitsOnceConfirmed()
         {
             App.Open("MainMenu.htm");
+            App.Call("CloseEmbeddedViewer");
             App.Ui(() => App.Form.Close());
-            Assert.Contains("exit", (string)App.WaitForPageCall("showMessageBox")[1]);
+            App.WaitForPageCall("showMessageBox", a => (string)a[1] == "Are you sure you want to exit?");
             Assert.True(App.IsRunning);
 
             App.Call("OnExitCancel");
             App.ClearPageCalls();
             App.Ui(() => App.Form.Close());
-            App.WaitForPageCall("showMessageBox");
+            App.WaitForPageCall("showMessageBox", a => (string)a[1] == "Are you sure you want to exit?");
             Assert.True(App.IsRunning);
 
             App.Ui(() => App.Form.Close());
