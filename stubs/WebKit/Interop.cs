@@ -22,6 +22,9 @@ namespace WebKit.Interop
         }
     }
 
+    /// <summary>
+    /// The frame stands for its own data source and document representation.
+    /// </summary>
     public class webFrame
     {
         private readonly WebKitBrowser browser;
@@ -31,22 +34,12 @@ namespace WebKit.Interop
             this.browser = browser;
         }
 
-        public WebDataSource dataSource()
+        public webFrame dataSource()
         {
-            return new WebDataSource(browser);
-        }
-    }
-
-    public class WebDataSource
-    {
-        private readonly WebKitBrowser browser;
-
-        internal WebDataSource(WebKitBrowser browser)
-        {
-            this.browser = browser;
+            return this;
         }
 
-        public WebDataSource representation()
+        public webFrame representation()
         {
             return this;
         }

@@ -38,6 +38,11 @@ namespace SimPlatesUltra.Tests
             Assert.Contains("<span>United Kingdom</span>", u);
             Assert.DoesNotContain("Iceland", u);
             Assert.Equal("<table class=\"tablePlates\"></table>", App.Answer("GetCountriesByAlphabet", "Q"));
+
+            App.Open("Airports.htm");
+            var airportInfo = App.Call("GetRecentCountries");
+            Assert.Equal("AIRPORTINFO", (string)airportInfo[1]);
+            Assert.Equal(16, Count((string)airportInfo[0], "onclick='onFlagClick("));
         }
 
         [Fact]

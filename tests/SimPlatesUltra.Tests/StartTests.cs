@@ -1,6 +1,7 @@
 using System.IO;
 using SimPlatesUltra.Core;
 using SimPlatesUltra.Core.Model;
+using SimPlatesUltra.Core.Utilities.Unlock;
 using Xunit;
 
 namespace SimPlatesUltra.Tests
@@ -19,6 +20,9 @@ namespace SimPlatesUltra.Tests
             Assert.StartsWith(Path.Combine(App.Home, "Northwind Apps/SimPlatesUltra/Resources/2026.1"), DataManager.DataFile);
             Assert.True(File.Exists(DataManager.DataFile));
             Assert.Contains("Welcome", App.Ui(() => form.webBrowser.DocumentText));
+            App.WaitFor(() => UnlockManager.AppInfo.WasVersionStringDownloaded);
+            App.Open("Plates.htm");
+            Assert.Contains("onFlagClick(this,32)", App.Answer("GetStates", 10199));
         }
     }
 }

@@ -49,8 +49,13 @@ function show(id, visible) {
     }
 }
 
-// The message box, progress popup and embedded viewer, the same on every page.
+// The menu (but on Welcome), the message box, progress popup and embedded viewer: the same on
+// every page.
 function writeCommonParts() {
+    if (document.body.getAttribute('data-view') !== 'welcome') {
+        el('header').innerHTML += " <a href='MainMenu.htm'>Menu</a><a href='Plates.htm'>Plates</a><a href='Airports.htm'>Airport info</a>" +
+            "<a href='Navaids.htm'>Navaid info</a><a href='Update.htm'>Updates</a><a href='About.htm'>About</a><a href='MainMenu.htm?ACTION=MENUEXIT'>Exit</a>";
+    }
     var parts = document.createElement('div');
     parts.innerHTML =
         "<div id='popup'><h3 id='popupTitle'></h3><div id='popupMessage'></div>" +
@@ -195,7 +200,7 @@ function updateByFirstLetter(letter) {
 }
 
 function loadStates() {
-    callCS('GetStates', [], showList);
+    callCS('GetStates', [10199], showList);
 }
 
 function onFlagClick(element, id) {
