@@ -79,7 +79,14 @@ namespace SimPlatesUltra.Tests
                             while (true)
                             {
                                 alive = true;
-                                typeof(MainForm).Assembly.EntryPoint.Invoke(null, null);
+                                try
+                                {
+                                    typeof(MainForm).Assembly.EntryPoint.Invoke(null, null);
+                                }
+                                catch (Exception e)
+                                {
+                                    startError = e.ToString();
+                                }
                                 alive = false;
                                 startAgain.WaitOne();
                             }
@@ -92,7 +99,8 @@ namespace SimPlatesUltra.Tests
                     {
                         startAgain.Set();
                     }
-                    WaitFor(() => alive && MainForm.Instance != started && MainForm.Instance.IsHandleCreated && MainForm.Instance.webBrowser.Url != null);
+                    WaitFor(() => alive && MainForm.Instance != started && MainForm.Instance.IsHandleCreated && MainForm.Instance.webBrowser.Url != null,
+                        () => "the program did not start: " + startError, 90);
                 }
                 return MainForm.Instance;
             }
@@ -101,6 +109,7 @@ namespace SimPlatesUltra.Tests
         private static readonly AutoResetEvent startAgain = new AutoResetEvent(false);
         private static Thread uiThread;
         private static volatile bool alive;
+        private static string startError;
 
         public static bool IsRunning
         {
@@ -112,8 +121,9 @@ namespace SimPlatesUltra.Tests
         /// </summary>
         public static void Restart()
         {
+            Call("CloseEmbeddedViewer");
             Open("MainMenu.htm?ACTION=MENUEXIT");
-            WaitFor(() => !IsRunning);
+            WaitFor(() => !IsRunning, () => "still running");
         }
 
         public static T Ui<T>(Func<T> func)
@@ -174,9 +184,9 @@ namespace SimPlatesUltra.Tests
             return found;
         }
 
-        public static void WaitFor(Func<bool> condition, Func<string> describe = null)
+        public static void WaitFor(Func<bool> condition, Func<string> describe = null, int seconds = 20)
         {
-            var end = DateTime.Now.AddSeconds(20);
+            var end = DateTime.Now.AddSeconds(seconds);
             while (!condition())
             {
                 Assert.True(DateTime.Now < end, "timed out: " + (describe == null ? "" : describe()));

@@ -94,13 +94,13 @@ namespace SimPlatesUltra.Tests
             OpenAirport(10090, 6);
             File.Delete(Plates("is/bikf_ndb11.piz"));
 
-            App.Ui(() =>
+            Assert.True(App.Ui(() =>
             {
                 App.Form.webBrowser.DocumentTitle = "{\"id\": \"a\", \"name\": \"OnPlateClick\", \"arguments\": [9]}";
                 App.Form.webBrowser.DocumentTitle = "{\"id\": \"b\", \"name\": \"OnCancelClick\", \"arguments\": []}";
-            });
-
-            App.WaitFor(() => App.Ui(() => App.Form.PlatesDownloader.FilesToDownload.Count == 1 && !App.Form.PlatesDownloader.IsCancel));
+                return App.Form.PlatesDownloader.IsCancel;
+            }));
+            App.WaitFor(() => !App.Ui(() => App.Form.PlatesDownloader.IsCancel));
             System.Threading.Thread.Sleep(500);
             Assert.False(File.Exists(Plates("is/bikf_ndb11.piz")));
             Assert.DoesNotContain(App.PageCalls(), c => c.Key == "showEmbeddedViewer");

@@ -20,7 +20,7 @@ namespace SimPlatesUltra.Tests
             Assert.StartsWith(Path.Combine(App.Home, "Northwind Apps/SimPlatesUltra/Resources/2026.1"), DataManager.DataFile);
             Assert.True(File.Exists(DataManager.DataFile));
             Assert.Contains("Welcome", App.Ui(() => form.webBrowser.DocumentText));
-            App.WaitFor(() => UnlockManager.AppInfo.WasVersionStringDownloaded);
+            App.WaitFor(() => UnlockManager.AppInfo.WasVersionStringDownloaded, () => "no version string");
             App.Open("Plates.htm");
             Assert.Contains("onFlagClick(this,32)", App.Answer("GetStates", 10199));
         }

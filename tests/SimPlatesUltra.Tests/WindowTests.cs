@@ -39,8 +39,9 @@ namespace SimPlatesUltra.Tests
         [Fact]
         public void TheExitLinkEndsTheProgram()
         {
+            App.Call("CloseEmbeddedViewer");
             App.Open("MainMenu.htm?ACTION=MENUEXIT");
-            App.WaitFor(() => !App.IsRunning);
+            App.WaitFor(() => !App.IsRunning, () => "still running");
         }
 
         [Fact]
@@ -76,7 +77,7 @@ namespace SimPlatesUltra.Tests
             Assert.True(App.IsRunning);
 
             App.Ui(() => App.Form.Close());
-            App.WaitFor(() => !App.IsRunning);
+            App.WaitFor(() => !App.IsRunning, () => "still running");
         }
     }
 }
