@@ -124,7 +124,7 @@ namespace Vici.CoolStorage
         private static T ReadRow<T>(SqliteDataReader reader)
         {
             Type type = typeof(T);
-            if (type.IsPrimitive || type == typeof(string) || type == typeof(decimal))
+            if (type.IsPrimitive || type == typeof(string))
             {
                 return reader.IsDBNull(0) ? default(T) : (T)ConvertTo(reader.GetValue(0), type);
             }

@@ -12,7 +12,6 @@ namespace WebKit
     public class WebKitBrowser : UserControl
     {
         private string documentTitle = string.Empty;
-        private Uri url;
 
         public event WebBrowserNavigatingEventHandler Navigating;
         public event EventHandler DocumentTitleChanged;
@@ -31,21 +30,10 @@ namespace WebKit
         /// </summary>
         public string DocumentText { get; set; }
 
-        public Uri Url
-        {
-            get { return url; }
-            set
-            {
-                if (value != null)
-                {
-                    Navigate(value.AbsoluteUri);
-                }
-                else
-                {
-                    url = null;
-                }
-            }
-        }
+        /// <summary>
+        /// The address of the loaded page.
+        /// </summary>
+        public Uri Url { get; set; }
 
         /// <summary>
         /// What a page script does with document.title: setting a new title raises
@@ -74,7 +62,7 @@ namespace WebKit
             {
                 return;
             }
-            url = uri;
+            Url = uri;
             DocumentText = uri.IsFile && File.Exists(uri.LocalPath) ? File.ReadAllText(uri.LocalPath) : string.Empty;
             Document = new Document();
             documentTitle = string.Empty;

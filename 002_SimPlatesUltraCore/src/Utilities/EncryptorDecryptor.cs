@@ -7,20 +7,18 @@ namespace SimPlatesUltra.Core.Utilities
     /// </summary>
     public static class EncryptorDecryptor
     {
-        private const string DefaultKey = "SimPlatesUltraLog";
-        private static string key = DefaultKey;
+        private const string Key = "SimPlatesUltraLog";
 
         public static string Encrypt(string text)
         {
-            return DauntlessHelper.EncryptData(DauntlessHelper.LoTransform(text, key));
+            return DauntlessHelper.EncryptData(DauntlessHelper.LoTransform(text, Key));
         }
 
         /// <summary>
-        /// Puts the default key back.
+        /// Encrypt keeps no state from one line to the next, so there is nothing to reset.
         /// </summary>
         public static void Reset()
         {
-            key = DefaultKey;
         }
     }
 }
