@@ -218,8 +218,10 @@ namespace SimPlatesUltra.Core
 
             try
             {
-                WebClient webClient = new WebClient();
-                return webClient.DownloadString(Url);
+                using (WebClient webClient = new WebClient())
+                {
+                    return webClient.DownloadString(Url);
+                }
 
             }
             catch

@@ -321,7 +321,6 @@ namespace SimPlatesUltra.Core
                     // The .piz holds the zip archive with its bytes in reverse order. Reversing
                     // them restores the archive before unzipping.
                     Array.Reverse(bytesFile);
-                    file.Close();
 
                     System.IO.FileStream fs = System.IO.File.OpenWrite(zipFile);
 
@@ -338,6 +337,7 @@ namespace SimPlatesUltra.Core
 
                     lRes = ex;
                 }
+                file.Close();
             }
 
             return lRes;
@@ -457,9 +457,12 @@ namespace SimPlatesUltra.Core
             
             SimPlatesHelper.WriteLog(" path to file to open:" + pathToFile,LoggingLevel.Default);
 
-            // An empty path, when no plate is on disk or unpacking yields nothing, makes
-            // ReadAllBytes throw.
-            pathToFile = Convert.ToBase64String(System.IO.File.ReadAllBytes(pathToFile));
+            // An empty path, when no plate is on disk or unpacking yields nothing, gives an empty
+            // result.
+            if (pathToFile != string.Empty)
+            {
+                pathToFile = Convert.ToBase64String(System.IO.File.ReadAllBytes(pathToFile));
+            }
 
             return pathToFile;
         }

@@ -190,6 +190,8 @@ namespace SimPlatesUltra.Core
             {
                 // Replaces the global CoolStorage provider, so all later queries go to this file.
                 CSConfig.SetDB(new CSDataProviderSQLite("Data Source=" + databasePath));
+                // The options are read again from this file's settings when next asked for.
+                SimPlatesHelper.isLoggingEnabled = SimPlatesHelper.isExternalPdfViewer = null;
 
                 SimPlatesHelper.WriteLog(string.Format("Connected to Db: " + databasePath ), LoggingLevel.Default);
                 SimPlatesHelper.WriteLog("DB Ver." + DbCreatedAt, LoggingLevel.Default);
@@ -224,11 +226,11 @@ namespace SimPlatesUltra.Core
                 {
 
 
-                    dataFile = Path.Combine(Environment.CurrentDirectory, mDbInAssets);
+                    string assetFile = Path.Combine(Environment.CurrentDirectory, mDbInAssets);
 
                     string tempPath = System.IO.Path.Combine(SimPlatesHelper.TemporaryRootFolder, "tempcpy.bin");
                     // The version is read from this temporary copy, not from the bundled file.
-                    System.IO.File.Copy(dataFile, tempPath, true); // Overwrite the dest file.
+                    System.IO.File.Copy(assetFile, tempPath, true); // Overwrite the dest file.
 
                     string v = string.Empty;
                     try
@@ -237,16 +239,21 @@ namespace SimPlatesUltra.Core
                         // ConnectDb() reads DataFile before connecting, so it ends on the working
                         // copy.
                         DataManager.ConnectDb(tempPath);
-                        // If connecting or reading fails, v stays empty.
+                        // If connecting or reading fails, v stays empty and nothing is copied.
                         v = UnlockManager.AppInfo.ProgramDataVersion;
                     }
                     catch
                     {
 
                     }
-                    
+                    // Without a version there is no folder for the copy, and the wipe below would
+                    // take the downloaded plates with it.
+                    if (v == string.Empty)
+                    {
+                        throw new Exception(string.Format("No data version could be read from \"{0}\".", assetFile));
+                    }
 
-                    string destPath = System.IO.Path.Combine(System.IO.Path.Combine(SimPlatesHelper.ResourcesFolder, v),  System.IO.Path.GetFileName(dataFile));
+                    string destPath = System.IO.Path.Combine(System.IO.Path.Combine(SimPlatesHelper.ResourcesFolder, v),  System.IO.Path.GetFileName(assetFile));
 
                     // A new data version wipes the whole ResourcesFolder, including the plates
                     // folder with downloaded charts, before the new copy is placed.

@@ -59,19 +59,19 @@ namespace SimPlatesUltra.Core
         public UrlAndFile CurrentFile { get; private set; }
 
         /// <summary>
-        /// Also called from the progress and error callbacks, so it must tolerate running while a
-        /// download is still in flight.
+        /// Also called from the error callback, so it must tolerate running while a download is
+        /// still in flight or after it has ended.
         /// </summary>
         public void Cancel()
         {
-            webClient.CancelAsync();
             DownloadCanceledHandler();
-            // At 100 percent the file is effectively complete, so the cancel flag and queue are
-            // left alone and the completion handler proceeds.
+            // At 100 percent the file is effectively complete, so the download, the cancel flag
+            // and the queue are left alone and the completion handler proceeds.
             if (currentProgressPercentage == 100)
             {
                 return;
             }
+            webClient.CancelAsync();
             // Download checks this flag before starting the next file, so the chain stops even if
             // CancelAsync arrives too late.
             isCancel = true;
@@ -100,7 +100,7 @@ namespace SimPlatesUltra.Core
             try
             {
                 // Throws if DownloadIndex is past the end, for example after Cancel cleared the
-                // list; the catch only logs, so the chain silently stops.
+                // list; the catch reports it through DownloadErrorHandler and the chain stops.
                 CurrentFile = FilesToDownload[DownloadIndex];
                 pathToDownloadingFile = CurrentFile.File;
                 urlToDownloadingFile = CurrentFile.Url;
@@ -126,11 +126,13 @@ namespace SimPlatesUltra.Core
             catch (Exception e)
             {
                 SimPlatesHelper.WriteLog(string.Format("Problem starting download: {0}", e.Message), LoggingLevel.Default);
+                DownloadErrorHandler();
             }
         }
 
         /// <summary>
-        /// Cancellation requested through the flag is carried out here, on the next progress tick.
+        /// Cancellation requested through the flag is carried out here, on the next progress tick;
+        /// the flag stays set for the completion handler.
         /// </summary>
         private void OnDownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
@@ -139,8 +141,7 @@ namespace SimPlatesUltra.Core
             UpdateProgressPercentageHandler(e.ProgressPercentage);
             if (IsCancel)
             {
-                Cancel();
-                IsCancel = false;
+                webClient.CancelAsync();
             }
         }
 
@@ -168,8 +169,8 @@ namespace SimPlatesUltra.Core
                 fs.Read(bytes, 0, (int)length);
                 Array.Reverse(bytes);
                 fs.Close();
-                // OpenWrite does not truncate, so a longer existing .piz keeps its trailing bytes.
-                FileStream f = File.OpenWrite(dstFile);
+                // Create truncates, so a longer existing .piz keeps none of its old bytes.
+                FileStream f = File.Create(dstFile);
                 f.Write(bytes, 0, (int)length);
                 f.Close();
             }

@@ -303,11 +303,10 @@ namespace SimPlatesUltra.Core
                         {
                             strName = mListEntry[i].FileName;
                         }
-                        // The prefix test uses strName, which for US rows begins with "USA ",
-                        // while the substring below uses the file name itself; for
-                        // "flag_france.png" index is 4 and length 15, giving 15-4-5 = 6
+                        // The index is taken in the file name itself, which the substring below
+                        // cuts; for "flag_france.png" index is 4 and length 15, giving 15-4-5 = 6
                         // characters, "france".
-                        int index = strName.IndexOf("_");
+                        int index = mListEntry[i].FileName.IndexOf("_");
                         if (index > 0)
                         {
                             // Subtracting 5 drops the separator plus a four-character extension

@@ -55,27 +55,28 @@ namespace SimPlatesUltra.Core
             foreach (var plate in list)
             {
                 int flags = 0;
-                // Each type column, presumably 0 or 1, is shifted one bit above the filter mask
-                // FillAirport tests for it (VOR to 0x2, but the filter uses 0x1 for VOR). isNewest
-                // lands on 0x400000, the bit the filter uses for "newest only".
+                // Each type column, presumably 0 or 1, lands on the filter mask FillAirport tests
+                // for it (VOR on 0x1, SDF on 0x100000). isNewest lands on 0x400000, the bit the
+                // filter uses for "newest only".
                 flags |=
-                    plate.VOR << 1 | plate.DME << 2 | plate.ILS << 3 | plate.MLS << 4 | plate.GPS << 5 | plate.RNAV << 6 |
-                    plate.VISUAL << 7 | plate.COPTER << 8 | plate.NDB << 9 | plate.LOC << 10 | plate.AIRPORTDIAGRAM << 11 | plate.LDA <<
-                    12 | plate.DEP << 13 | plate.TACAN << 14 | plate.ARR << 15 | plate.ALTMIN << 16 | plate.RADMIN << 17 | plate.TOMIN << 18 | plate.LAHSO << 19 | plate.PAR << 20 | plate.SDF <<21 | plate.isNewest<<22;
+                    plate.VOR << 0 | plate.DME << 1 | plate.ILS << 2 | plate.MLS << 3 | plate.GPS << 4 | plate.RNAV << 5 |
+                    plate.VISUAL << 6 | plate.COPTER << 7 | plate.NDB << 8 | plate.LOC << 9 | plate.AIRPORTDIAGRAM << 10 | plate.LDA <<
+                    11 | plate.DEP << 12 | plate.TACAN << 13 | plate.ARR << 14 | plate.ALTMIN << 15 | plate.RADMIN << 16 | plate.TOMIN << 17 | plate.LAHSO << 18 | plate.PAR << 19 | plate.SDF <<20 | plate.isNewest<<22;
                 plate.Flags = flags;
 
                 // The query orders by DESCRIPTION, so duplicate names run consecutively and
-                // receive a numbered suffix.
-                if (PlatesDescription.ContainsKey(plate.DESCRIPTION))
-                    PlatesDescription[plate.DESCRIPTION] = PlatesDescription[plate.DESCRIPTION] + 1;
+                // receive a numbered suffix, counted per airport.
+                string key = plate.AIRPORTID + "/" + plate.DESCRIPTION;
+                if (PlatesDescription.ContainsKey(key))
+                    PlatesDescription[key] = PlatesDescription[key] + 1;
                 else
-                    PlatesDescription[plate.DESCRIPTION] = 1;
+                    PlatesDescription[key] = 1;
                 // When the filter keeps only the newest plates, duplicates keep their plain name.
                 // Example: the third "ILS 27" becomes "ILS 27 <span
                 // style='color:#cccccc'>#3</span>".
-                if (PlatesDescription[plate.DESCRIPTION] != 1 && (aFilter.Flags & 0x400000) <= 0)
+                if (PlatesDescription[key] != 1 && (aFilter.Flags & 0x400000) <= 0)
                     plate.DESCRIPTION = plate.DESCRIPTION + " <span style='color:#cccccc'>#" +
-                                        PlatesDescription[plate.DESCRIPTION].ToString() + "</span>";
+                                        PlatesDescription[key].ToString() + "</span>";
 
                 PlateList.Add(plate);
                 if (PlatesMap.ContainsKey(plate.AIRPORTID))
@@ -119,11 +120,10 @@ namespace SimPlatesUltra.Core
                 {
                     if (bOffline)
                     {
-                        // Offline mode tests only downloaded plates, comparing their stored Flags
-                        // against the filter directly. Because the bit offsets differ from the
-                        // online masks, a type bit here matches the next type's mask in the
-                        // filter. Plates with no flags set always pass.
-                        if (((PlatesMap[aAirport.AIRPORTID][i].Flags & aFilter.Flags) > 0 || PlatesMap[aAirport.AIRPORTID][i].Flags == 0 ) &&
+                        // Offline mode tests only downloaded plates, comparing their stored type
+                        // bits against the filter directly; the newest bit names no type. Plates
+                        // with no type set always pass.
+                        if (((PlatesMap[aAirport.AIRPORTID][i].Flags & aFilter.Flags & 0x3FFFFF) > 0 || (PlatesMap[aAirport.AIRPORTID][i].Flags & 0x3FFFFF) == 0 ) &&
                             PlatesMap[aAirport.AIRPORTID][i].bDownloaded)
                         {
                             aAirport.vecPlates.Add(PlatesMap[aAirport.AIRPORTID][i]);

@@ -30,6 +30,8 @@ public static class Reachability
         }
         catch (System.Net.WebException ex)
         {
+            // An error status comes with its response, which holds the connection until closed.
+            ex.Response?.Close();
             return false;
         }
     }

@@ -20,8 +20,8 @@ namespace SimPlatesUltra.Core
         public static Model.ViewNames SelectedMenuItem;
 
         public static CountryListOptions CountryList;
-        public static bool? isLoggingEnabled = false;
-        public static bool? isExternalPdfViewer = true;
+        public static bool? isLoggingEnabled = null;
+        public static bool? isExternalPdfViewer = null;
         private static string mTemporaryRootFolder = null;
         /// <summary>
         /// These two country IDs stay usable in demo mode.
@@ -166,10 +166,10 @@ namespace SimPlatesUltra.Core
             builder.AppendLine( "Stack trace: " );
             // Each " at " frame marker is placed on its own indented line so the stack trace reads
             // one frame per line.
-            builder.AppendLine( exception.StackTrace.Replace( " at ", newLineWithIndentation ) );
+            builder.AppendLine( exception.StackTrace?.Replace( " at ", newLineWithIndentation ) );
             builder.AppendLine( "**************************************************************************************" );
             builder.AppendLine( "Source: " );
-            builder.AppendLine( exception.Source.Replace( " at ", newLineWithIndentation ) );
+            builder.AppendLine( exception.Source?.Replace( " at ", newLineWithIndentation ) );
             builder.AppendLine( "**************************************************************************************\n" );
             return builder.ToString();
         }
@@ -184,6 +184,8 @@ namespace SimPlatesUltra.Core
             get {
                 if(isLoggingEnabled == null)
                 {
+                    // Off while the setting is read: a failed read logs, and that reads this again.
+                    isLoggingEnabled = false;
                     string value = DataManager.GetSettingValue( "IsLoggingEnabled" );
                     // Any stored value other than exactly "True" counts as false, including a
                     // missing setting.
@@ -199,7 +201,8 @@ namespace SimPlatesUltra.Core
         }
 
         /// <summary>
-        /// Cached the same way as IsLoggingEnabled. Only an exact "True" in settings turns it on.
+        /// Cached the same way as IsLoggingEnabled. Only an exact "False" in settings turns it off,
+        /// so without a saved choice the external viewer is used.
         /// </summary>
         public static bool IsExternalPdfViewer
         {
@@ -207,7 +210,7 @@ namespace SimPlatesUltra.Core
                 if (isExternalPdfViewer == null)
                 {
                     string value = DataManager.GetSettingValue("IsExternalPdfViewer");
-                    isExternalPdfViewer = value == bool.TrueString;
+                    isExternalPdfViewer = value != bool.FalseString;
                 }
                 return isExternalPdfViewer.Value;
             }
@@ -273,13 +276,13 @@ namespace SimPlatesUltra.Core
         private static string mAppDataFolder;
 
         /// <summary>
-        /// Returns a new Plate on every read. An unset filter gets the low 21 flag bits set, which
+        /// Returns the same Plate on every read. An unset filter gets the low 21 flag bits set, which
         /// selects every category.
         /// </summary>
         public static Plate PlatesFilter
         {
             get {
-                mPlatesFilter = new Plate();
+                mPlatesFilter = mPlatesFilter ?? new Plate();
 
                 if (mPlatesFilter.Flags == 0)
                 {

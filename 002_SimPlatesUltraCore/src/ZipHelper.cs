@@ -308,11 +308,10 @@ namespace SimPlatesUltra.Core
                     }
                     else if (entry.IsFile && IsInsideFolder( string.Empty, entry.Name ))
                     {
-                        byte[] data = new byte[entry.Size];
-                        // A single Read is trusted to fill the entry's whole size. This needs a
-                        // known Size; an entry with unknown size (-1) fails here.
-                        Zipper.Read( data, 0, (int)entry.Size );
-                        File.WriteAllBytes( entry.Name, data );
+                        // The entry is read to its end, as its Size may be unknown (-1).
+                        var data = new MemoryStream();
+                        Zipper.CopyTo( data );
+                        File.WriteAllBytes( entry.Name, data.ToArray() );
                     }
 
                     entry = Zipper.GetNextEntry();
@@ -344,9 +343,9 @@ namespace SimPlatesUltra.Core
                 {
                     if (entry.IsFile)
                     {
-                        byte[] data = new byte[entry.Size];
-                        Zipper.Read( data, 0, (int)entry.Size );
-                        result.Add( entry.Name, data );
+                        var data = new MemoryStream();
+                        Zipper.CopyTo( data );
+                        result.Add( entry.Name, data.ToArray() );
                     }
                     entry = Zipper.GetNextEntry();
                 }
@@ -375,7 +374,7 @@ namespace SimPlatesUltra.Core
                 using (ZipInputStream Zipper = new ZipInputStream( File.OpenRead( pZipFilename ) ))
                 {
                     ZipEntry entry = Zipper.GetNextEntry();
-                    string outputPath = Path.GetDirectoryName( pZipFilename );
+                    string outputPath = Path.GetDirectoryName( Path.GetFullPath( pZipFilename ) );
                     while (entry != null)
                     {
                         // Entries that would resolve outside the zip's folder, such as "../x", are
@@ -386,8 +385,8 @@ namespace SimPlatesUltra.Core
                         }
                         else if (entry.IsFile && IsInsideFolder( outputPath + "/", outputPath + "/" + entry.Name ))
                         {
-                            byte[] data = new byte[entry.Size];
-                            Zipper.Read( data, 0, (int)entry.Size );
+                            var data = new MemoryStream();
+                            Zipper.CopyTo( data );
 
                             // Parent folders are created even when the archive has no directory
                             // entries for them.
@@ -400,7 +399,7 @@ namespace SimPlatesUltra.Core
                             string outputFile = outputPath + "/" + entry.Name;
                             extractedFilesList.Add( outputFile );
 
-                            File.WriteAllBytes( outputFile, data );
+                            File.WriteAllBytes( outputFile, data.ToArray() );
                         }
                         // A failure while moving to the next entry ends extraction quietly,
                         // keeping whatever was already written.

@@ -107,6 +107,19 @@ namespace SimPlatesUltra.Tests
             Assert.DoesNotContain("#2", newest);
 
             Assert.Contains("onPlateClick(7)", App.Answer("OnAirportClick", 2, AllTypes | NewestOnly));
+
+            // Offline, downloaded plates of airport 1 by the shared filter: ILS plate 1 and plate 6
+            // of no type; the newest bit picks no type.
+            SimPlatesHelper.PlatesFilter.Flags = 1 << 2;
+            var offline = new Plates();
+            var honolulu = new Airports().FillByAirport(1);
+            offline.Initialize(honolulu, SimPlatesHelper.PlatesFilter, true);
+            offline.PlateList.ForEach(p => p.bDownloaded = true);
+            offline.FillAirportsVec(honolulu, SimPlatesHelper.PlatesFilter, true);
+            Assert.Equal(new[] { 1, 6 }, honolulu[0].vecPlates.Select(p => p.PlateId).OrderBy(i => i));
+            SimPlatesHelper.PlatesFilter.Flags |= NewestOnly;
+            offline.FillAirportsVec(honolulu, SimPlatesHelper.PlatesFilter, true);
+            Assert.Equal(new[] { 1, 6 }, honolulu[0].vecPlates.Select(p => p.PlateId).OrderBy(i => i));
         }
 
         [Fact]

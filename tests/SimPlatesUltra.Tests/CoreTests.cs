@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ICSharpCode.SharpZipLib.Zip;
 using SimPlatesUltra.Core;
 using SimPlatesUltra.Core.Model;
 using SimPlatesUltra.Core.Utilities;
@@ -55,6 +56,8 @@ namespace SimPlatesUltra.Tests
             Assert.Contains(alphabetical.ListEntry, f => f.CountryId == 10199);
             Assert.Equal("USA", alphabetical.GetName(10199));
             Assert.Equal("", alphabetical.GetName(32));
+            alphabetical.ListEntry.Add(new Flag { CountryId = 99, FileName = "flag_new_york.png", bUS = true });
+            Assert.Equal("New York", alphabetical.GetName(99));
 
             SimPlatesHelper.CountryList = CountryListOptions.COUNTRIESRECENT;
             var recent = new Flags(ViewNames.NAVAIDINFO);
@@ -106,6 +109,7 @@ namespace SimPlatesUltra.Tests
             byte[] content = Enumerable.Range(0, 3000).Select(i => (byte)(i * 7 % 251)).ToArray();
             File.WriteAllBytes(pdf, new byte[] { 0x25, 0x50, 0x44, 0x46 }.Concat(content).ToArray());
             Assert.True(StringsHelper.IsPDF(pdf));
+            File.WriteAllBytes(Path.Combine(folder, "plate.piz"), new byte[10000]);
 
             string piz = new Downloader().MakePiz(pdf);
             byte[] packed = File.ReadAllBytes(piz);
@@ -125,10 +129,44 @@ namespace SimPlatesUltra.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, unzipped["a.txt"]);
             Assert.Empty(unzipped["b.txt"]);
 
+            var streamed = new OneWayStream();
+            using (var zip = new ZipOutputStream(streamed))
+            {
+                zip.PutNextEntry(new ZipEntry("c.txt"));
+                zip.Write(new byte[] { 4, 5, 6 }, 0, 3);
+            }
+            Assert.Equal(new byte[] { 4, 5, 6 }, ZipHelper.UnZipToCollection(new MemoryStream(streamed.ToArray()))["c.txt"]);
+
+            string folder = Path.Combine(Path.GetTempPath(), "zip-test");
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, "bare.zip"), ZipHelper.Zip(files));
+            string current = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = folder;
+            try
+            {
+                Assert.Equal(Path.Combine(folder, "a.txt"), Path.GetFullPath(ZipHelper.UnZip("bare.zip")[0]));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+            }
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(folder, "a.txt")));
+
             Assert.Equal("41ff", StringsHelper.ConvertStringToHex("A\u00ff"));
             Assert.Equal("A\u00ff", StringsHelper.ConvertHexToString("41ff"));
             Assert.Equal("065066", DauntlessHelper.EncryptData("AB"));
             Assert.Equal("AB", DauntlessHelper.DecryptData("065066"));
+        }
+
+        /// <summary>
+        /// A zip written where it cannot seek back keeps its entry sizes after the data.
+        /// </summary>
+        private class OneWayStream : MemoryStream
+        {
+            public override bool CanSeek
+            {
+                get { return false; }
+            }
         }
 
         [Fact]

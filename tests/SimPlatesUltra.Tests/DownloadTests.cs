@@ -42,6 +42,7 @@ namespace SimPlatesUltra.Tests
         {
             App.Call("DeleteAllPlates");
             App.Call("OnExternalPdfViewerClick", "false");
+            Assert.Equal("", ApplicationData.Instance.OpenPlatePdf(new Plate { PathToFile = @"US\HI\PHNL_ILS04R.PDF" }));
             OpenAirport(32, 1);
 
             byte[] fromPdf = OpenPlateInViewer(1);
@@ -86,6 +87,21 @@ namespace SimPlatesUltra.Tests
 
             App.WaitForPageCall("showMessageBox", a => ((string)a[1]).Contains("this plate cannot be downloaded"));
             Assert.False(File.Exists(Plates("is/birk_vor13.piz")));
+
+            // A plate folder that cannot be made stops the download as it starts.
+            OpenAirport(10090, 6);
+            Directory.CreateDirectory(Plates("is"));
+            Directory.Delete(Plates("is"), true);
+            File.WriteAllText(Plates("is"), "");
+            try
+            {
+                App.Call("OnPlateClick", 9);
+                App.WaitForPageCall("showMessageBox", a => ((string)a[1]).Contains("this plate cannot be downloaded"));
+            }
+            finally
+            {
+                File.Delete(Plates("is"));
+            }
         }
 
         [Fact]

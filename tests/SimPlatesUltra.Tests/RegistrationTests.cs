@@ -101,6 +101,12 @@ namespace SimPlatesUltra.Tests
             App.Call("GetNotes");
             Assert.Equal(length, new FileInfo(log).Length);
             Assert.Equal("chkmark-uncheck", App.Answer("SetLoggingOption"));
+
+            // A choice saved in an earlier run holds after the start.
+            DataManager.SaveSetting("IsLoggingEnabled", "True");
+            App.Restart();
+            Assert.Equal("chkmark-check", App.Answer("SetLoggingOption"));
+            App.Call("OnLoggingClick", "false");
         }
 
         [Fact]
@@ -116,6 +122,10 @@ namespace SimPlatesUltra.Tests
             App.Call("OnExternalPdfClicked");
             Assert.Equal("true", App.Answer("SetPlatesOptions"));
             Assert.Equal("True", DataManager.GetSettingValue("IsExternalPdfViewer"));
+
+            DataManager.SaveSetting("IsExternalPdfViewer", "False");
+            App.Restart();
+            Assert.Equal("false", App.Answer("SetPlatesOptions"));
         }
 
         [Fact]

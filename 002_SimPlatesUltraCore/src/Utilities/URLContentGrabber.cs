@@ -31,11 +31,13 @@ namespace SimPlatesUltra.Core.Utilities
                     }
                     var buffer = new Byte[bufferSize];
                     sb = new StringBuilder(bufferSize);
+                    var decoder = Encoding.UTF8.GetDecoder();
+                    var chars = new char[Encoding.UTF8.GetMaxCharCount(bufferSize)];
                     while (((readSize = stream.Read(buffer, 0, buffer.Length)) != 0))
                     {
-                        // Each chunk is decoded on its own, so a multi-byte UTF-8 character split
-                        // across two reads may be garbled.
-                        sb.Append(Encoding.UTF8.GetString(buffer, 0, readSize));
+                        // The decoder keeps a multi-byte UTF-8 character split across two reads
+                        // until its last byte arrives.
+                        sb.Append(chars, 0, decoder.GetChars(buffer, 0, readSize, chars, 0));
                     }
                     return sb.ToString();
                 }
