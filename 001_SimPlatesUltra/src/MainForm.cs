@@ -1139,6 +1139,7 @@ namespace SimPlatesUltra
                         //At the end of the download
                         this.PlatesDownloader.DownloadFinishedHandler = () =>
                         {
+                            timeoutTimer.Stop();
                             this.ShowPdf(aPlate);
                             this.DisablePopup();
                             this.RefreshPlates();
@@ -1151,12 +1152,14 @@ namespace SimPlatesUltra
 
                         this.PlatesDownloader.DownloadErrorHandler = () =>
                         {
+                            timeoutTimer.Stop();
                             this.DisablePopup();
                             this.ShowPopup("Sorry, but this plate cannot be downloaded at this time. Have you recently checked if a database update is available? This might fix this issue. Occasionally, plates might be temporarily unavailable due to server or network unavailability. In that case, please check back in a short while.", true);
                         };
 
-                        this.PlatesDownloader.Download();
+                        // Started first, so an error raised while the download starts stops it.
                         timeoutTimer.Start();
+                        this.PlatesDownloader.Download();
                     };
 
                     worker.RunWorkerAsync();
@@ -1249,6 +1252,7 @@ namespace SimPlatesUltra
                         //At the end of the download
                         this.PlatesDownloader.DownloadFinishedHandler = () =>
                         {
+                            timeoutTimer.Stop();
                             this.DisablePopup();
                             this.RefreshPlates();
                         };
@@ -1260,6 +1264,7 @@ namespace SimPlatesUltra
 
                         this.PlatesDownloader.DownloadErrorHandler = () =>
                         {
+                            timeoutTimer.Stop();
                             this.DisablePopup();
                             this.ShowPopup("Sorry, but some items cannot be downloaded at this time. Have you recently checked if a database update is available? This might fix this issue. Occasionally, plates might be temporarily unavailable due to server or network unavailability. In that case, please check back in a short while.", true);
                         };
@@ -1275,8 +1280,8 @@ namespace SimPlatesUltra
 
                         this.RefreshProgressBar(0);
 
-                        this.PlatesDownloader.Download();
                         timeoutTimer.Start();
+                        this.PlatesDownloader.Download();
                     }
                     else
                     {
