@@ -227,9 +227,9 @@ namespace SimPlatesUltra
             if (!string.IsNullOrWhiteSpace(pQuery))
             {
                 var listParameters = pQuery.Split('?');
-                foreach (var founPair in listParameters)
+                foreach (var querySegment in listParameters)
                 {
-                    var listPair = founPair.Split('&');
+                    var listPair = querySegment.Split('&');
                     foreach (var itemPair in listPair)
                     {
                         string[] vecPair = itemPair.Split('=');
@@ -877,9 +877,9 @@ namespace SimPlatesUltra
             }
             statesRetrieved += "</table>";
 
-            string crumbCuntryMarkup = HtmlUiHelper.GetCrumbCountryByCountryIdHtml(lastPressedCountryId, false);
+            string crumbCountryMarkup = HtmlUiHelper.GetCrumbCountryByCountryIdHtml(lastPressedCountryId, false);
 
-            SetJsBufferWithResponse(new object[] { statesRetrieved, crumbCuntryMarkup });
+            SetJsBufferWithResponse(new object[] { statesRetrieved, crumbCountryMarkup });
         }
 
         public void OnSearchClick()
@@ -1021,9 +1021,9 @@ namespace SimPlatesUltra
             }
 
             var airportTableHtml = HtmlUiHelper.GetAirportsWithImageTableHtml(vecAirport);
-            var crumbCuntryMarkup = HtmlUiHelper.GetCrumbCountryByCountryIdHtml(countryId, false);
+            var crumbCountryMarkup = HtmlUiHelper.GetCrumbCountryByCountryIdHtml(countryId, false);
 
-            SetJsBufferWithResponse(new object[] { airportTableHtml, crumbCuntryMarkup });
+            SetJsBufferWithResponse(new object[] { airportTableHtml, crumbCountryMarkup });
         }
         
         public void GetAirportsByCountry(int countryId)
@@ -1060,8 +1060,8 @@ namespace SimPlatesUltra
                 airportTableHtml = MainForm.noMatch_Airports_PlatesHtmlImg;
             }
 
-            var crumbCuntryMarkup = HtmlUiHelper.GetCrumbCountryByCountryIdHtml(countryId, false);
-            SetJsBufferWithResponse(new object[] { airportTableHtml, crumbCuntryMarkup });
+            var crumbCountryMarkup = HtmlUiHelper.GetCrumbCountryByCountryIdHtml(countryId, false);
+            SetJsBufferWithResponse(new object[] { airportTableHtml, crumbCountryMarkup });
         }
 
         public List<Plate> GetPlateListByAirportId(int airportId)
@@ -1070,9 +1070,9 @@ namespace SimPlatesUltra
 
             List<Plate> list = null;
 
-            var vecAirpotTemp = this.airports.FillByAirport(airportId);
-            this.plates.Initialize(vecAirpotTemp, this.Filter, IsOffline);
-            this.plates.FillAirportsVec(vecAirpotTemp, this.Filter, IsOffline);
+            var vecAirportTemp = this.airports.FillByAirport(airportId);
+            this.plates.Initialize(vecAirportTemp, this.Filter, IsOffline);
+            this.plates.FillAirportsVec(vecAirportTemp, this.Filter, IsOffline);
 
             for (int i = 0; i < this.plates.PlateList.Count; i++)
             {
@@ -1081,7 +1081,7 @@ namespace SimPlatesUltra
 
             SimPlatesHelper.WriteLog("end of GetPlateListByAirportId(int airportId)", LoggingLevel.DEBUG);
 
-            list = vecAirpotTemp[0].vecPlates;
+            list = vecAirportTemp[0].vecPlates;
             if (list == null)
             {
                 return null;
@@ -1323,12 +1323,12 @@ namespace SimPlatesUltra
             }
             else
             {
-                vecNavaid = this.navaids.FillByStetesId(countryId);
+                vecNavaid = this.navaids.FillByStateId(countryId);
             }
             html = HtmlUiHelper.GetNavaidsHtml(vecNavaid);
 
-            var crumbCuntryMarkup = HtmlUiHelper.GetCrumbCountryByCountryIdHtml(countryId, false);
-            SetJsBufferWithResponse(new object[] { html, crumbCuntryMarkup });
+            var crumbCountryMarkup = HtmlUiHelper.GetCrumbCountryByCountryIdHtml(countryId, false);
+            SetJsBufferWithResponse(new object[] { html, crumbCountryMarkup });
         }
 
         public void GetNavaidsBySearch(string searchString)
@@ -1351,7 +1351,7 @@ namespace SimPlatesUltra
         {
             int navaidId = Convert.ToInt32(this.arrayHolder[0]);
 
-            var navaid = this.navaids.FillByNavainId(navaidId);
+            var navaid = this.navaids.FillByNavaidId(navaidId);
 
             var isLocked = SimPlatesHelper.IsLockedCountry(navaid.CountryID);
 

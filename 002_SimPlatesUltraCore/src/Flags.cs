@@ -231,7 +231,7 @@ namespace SimPlatesUltra.Core
         /// underscores into spaces; e.g. "new_zealand" becomes "New Zealand". An empty string
         /// throws on the first index.
         /// </summary>
-        public string Capatalize(string strName)
+        public string Capitalize(string strName)
         {
             string strNameFinal = "";
             string strNameTemp = strName.ToUpper();
@@ -312,11 +312,11 @@ namespace SimPlatesUltra.Core
                             // Subtracting 5 drops the separator plus a four-character extension
                             // such as ".png"; a shorter file name makes Substring throw.
                             string strName_part1 = mListEntry[i].FileName.Substring(index + 1, mListEntry[i].FileName.Length - index - 5);
-                            strName = Capatalize(strName_part1);
+                            strName = Capitalize(strName_part1);
                         }
                         else
                         {
-                            strName = Capatalize(strName.ToLower());
+                            strName = Capitalize(strName.ToLower());
                         }
 
 

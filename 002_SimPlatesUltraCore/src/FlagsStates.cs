@@ -94,9 +94,9 @@ namespace SimPlatesUltra.Core
             return null;
         }
         /// <summary>
-        /// Same rule as Flags.Capatalize, but only a leading "Usa " with the space is fixed here.
+        /// Same rule as Flags.Capitalize, but only a leading "Usa " with the space is fixed here.
         /// </summary>
-        public string Capatalize(string strName)
+        public string Capitalize(string strName)
         {
             string strNameFinal = "";
             string strNameTemp = strName.ToUpper();
@@ -149,11 +149,11 @@ namespace SimPlatesUltra.Core
                         // extension; the text after the first underscore becomes the name.
                         string strName_part1 = VecFlags[i].CountryStateFileName.Substring(index + 1, VecFlags[i].CountryStateFileName.Length - index - 5);
 
-                        strName = Capatalize(strName_part1);
+                        strName = Capitalize(strName_part1);
                     }
                     else
                     {
-                        strName = Capatalize(strName.ToLower());
+                        strName = Capitalize(strName.ToLower());
                     }
 
                     return strName;

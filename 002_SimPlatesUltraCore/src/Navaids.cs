@@ -82,7 +82,7 @@ namespace SimPlatesUltra.Core
         /// <summary>
         /// Throws when no row has the id, since element 0 is read without a check.
         /// </summary>
-        public NavAid FillByNavainId(int navaidId)
+        public NavAid FillByNavaidId(int navaidId)
         {
             List<NavAid> vecNavAid = new List<NavAid>();
 
@@ -125,14 +125,14 @@ namespace SimPlatesUltra.Core
             return vecNavAid;
         }
 
-        public List<NavAid> FillByStetesId(int stetedID)
+        public List<NavAid> FillByStateId(int stateId)
         {
             List<NavAid> vecNavAid = new List<NavAid>();
             // Every returned row is labelled with the requested state id, matching the flag list's
             // state ids.
-            foreach (NavAid theNavAids in CSDatabase.RunQuery<NavAid>("SELECT * FROM Navaids n inner join CountryStates cs on cs.CountryStateAbbr=n.State Where CountryStateId = " + stetedID.ToString()))
+            foreach (NavAid theNavAids in CSDatabase.RunQuery<NavAid>("SELECT * FROM Navaids n inner join CountryStates cs on cs.CountryStateAbbr=n.State Where CountryStateId = " + stateId.ToString()))
             {
-                theNavAids.CountryID = stetedID;
+                theNavAids.CountryID = stateId;
                 vecNavAid.Add(theNavAids);
             }
             return vecNavAid;

@@ -1,7 +1,7 @@
 namespace SimPlatesUltra.Core
 {
     /// <summary>
-    /// This class is not used in the code shown.
+    /// Nothing in the program reads this row shape.
     /// </summary>
     public class Safelg
     {

@@ -29,7 +29,7 @@ namespace SimPlatesUltra.Core
         /// </summary>
         public string GetCountryShort(int nCode) 
         {
-            var list = CSDatabase.RunQuery<simplate>(String.Format("Select * from Simplates_Countries JOIN Safelog_Countries on Safelog_Countries.Cou2 = upper(Simplates_Countries.Country) WHERE MasterId > 0 AND MasterId = {0} GROUP BY Country", nCode));
+            var list = CSDatabase.RunQuery<SimplatesCountry>(String.Format("Select * from Simplates_Countries JOIN Safelog_Countries on Safelog_Countries.Cou2 = upper(Simplates_Countries.Country) WHERE MasterId > 0 AND MasterId = {0} GROUP BY Country", nCode));
             return list[0].CountryCode;
         }
 

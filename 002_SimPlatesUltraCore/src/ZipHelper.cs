@@ -53,12 +53,12 @@ namespace SimPlatesUltra.Core
 
                 while ((theEntry = s.GetNextEntry()) != null)
                 {
-                    string directoryName = Path.GetFileName( theEntry.Name );
+                    string fileName = Path.GetFileName( theEntry.Name );
                     // Directory entries end in a separator and give an empty file name, so they
                     // are skipped here.
-                    if (directoryName != string.Empty)
+                    if (fileName != string.Empty)
                     {
-                        using (FileStream streamWriter = File.Create( Path.Combine( pOutputPath, directoryName ) ))
+                        using (FileStream streamWriter = File.Create( Path.Combine( pOutputPath, fileName ) ))
                         {
                             int size = 2048;
                             byte[] data = new byte[size];

@@ -117,8 +117,8 @@ namespace SimPlatesUltra.Utilities
         {
             string crum = string.Empty;
             Flags flags = new Flags(SimPlatesHelper.SelectedMenuItem);
-            FlagsStates stations = new FlagsStates();
-            stations.Initialize();
+            FlagsStates stateFlags = new FlagsStates();
+            stateFlags.Initialize();
             string countryName = flags.GetName(countryId);
             string displayCountryName;
             // Ids below 1000 are treated as states. Their first crumb is the fixed letter "U", and
@@ -140,7 +140,7 @@ namespace SimPlatesUltra.Utilities
             {
                 crum += GetFlagElemMarkup("onFlagClick", "this," + 10199, flags.GetFlagPath(10199), flags.GetName(10199));
                 crum += "<div><img style='float: left; width: 8px; height: 12px; margin: 0 0 0 4px;' src='../../img/imgArrowNext.png' alt='imgArrowNext' /></div>";
-                crum += GetFlagElemMarkup("onFlagClick", "this," + countryId, stations.GetFlagPath(countryId), flags.GetStateAbbr(countryId));
+                crum += GetFlagElemMarkup("onFlagClick", "this," + countryId, stateFlags.GetFlagPath(countryId), flags.GetStateAbbr(countryId));
             }
             else
             {
@@ -162,10 +162,10 @@ namespace SimPlatesUltra.Utilities
             string airportAbbr = "<ul>";
             // Index [0] throws if no airport row matches airportId. There is no empty-result
             // handling here.
-            Airport airpot = new Airports().FillByAirport(airportId)[0];
+            Airport airport = new Airports().FillByAirport(airportId)[0];
             // Airports of country 10199 are resolved to a state id through their State field. This
             // sends them down the below-1000 state branch of the country breadcrumb.
-            int countryId = ((airpot.CountryID != 10199) ? airpot.CountryID : Flags.GetStateId(airpot.State));
+            int countryId = ((airport.CountryID != 10199) ? airport.CountryID : Flags.GetStateId(airport.State));
             // When the caller's cId is the other name of the airport's stored country, the
             // caller's id wins. The breadcrumb then shows the flag and name of the list the user
             // came from.
@@ -191,22 +191,22 @@ namespace SimPlatesUltra.Utilities
             // Codes are listed ICAO, then IATA, then FAA, empty ones skipped. Each code is
             // compared only with the most recently added one. With ICAO "KJFK", IATA "JFK" and FAA
             // "JFK", the list is KJFK, JFK.
-            if (!string.IsNullOrWhiteSpace(airpot.ICAOAirportID))
+            if (!string.IsNullOrWhiteSpace(airport.ICAOAirportID))
             {
-                airportAbbr = airportAbbr + "<li>" + airpot.ICAOAirportID + "</li>";
-                addedAirid = airpot.ICAOAirportID;
+                airportAbbr = airportAbbr + "<li>" + airport.ICAOAirportID + "</li>";
+                addedAirid = airport.ICAOAirportID;
             }
-            if (!string.IsNullOrWhiteSpace(airpot.IATAAIRPORTID) && !(addedAirid == airpot.IATAAIRPORTID))
+            if (!string.IsNullOrWhiteSpace(airport.IATAAIRPORTID) && !(addedAirid == airport.IATAAIRPORTID))
             {
-                airportAbbr = airportAbbr + "<li>" + airpot.IATAAIRPORTID + "</li>";
-                addedAirid = airpot.IATAAIRPORTID;
+                airportAbbr = airportAbbr + "<li>" + airport.IATAAIRPORTID + "</li>";
+                addedAirid = airport.IATAAIRPORTID;
             }
-            if (!string.IsNullOrWhiteSpace(airpot.FAAAirportID) && !(addedAirid == airpot.FAAAirportID))
+            if (!string.IsNullOrWhiteSpace(airport.FAAAirportID) && !(addedAirid == airport.FAAAirportID))
             {
-                airportAbbr = airportAbbr + "<li>" + airpot.FAAAirportID + "</li>";
+                airportAbbr = airportAbbr + "<li>" + airport.FAAAirportID + "</li>";
             }
             airportAbbr += "</ul>";
-            crum += GetTextElemMarkup("onTableAirportRowClick", "this, " + airpot.AIRPORTID, airportAbbr + "<span style='position:relative; top: 6px;margin: 0 0 0 6px;'>" + airpot.strAirport + "</span>");
+            crum += GetTextElemMarkup("onTableAirportRowClick", "this, " + airport.AIRPORTID, airportAbbr + "<span style='position:relative; top: 6px;margin: 0 0 0 6px;'>" + airport.strAirport + "</span>");
             // In the title attribute, &#10;&#13; become line breaks in the tooltip.
             string allDownLoad = "<a href=\"#\" onclick='onPlatesClick(" + airportId + ");' title=\"Click here to&#10;&#13;download all plates&#10;&by Airport\"><img src='../../img/imgArrow32.png' style=' height: 32px; width: 32px;'   /></a>";
             return "<div style='vertical-align: middle; padding: 0px display: block; float: right;'>" + allDownLoad + "</div> <div style='overflow: hidden; width: 660px; display: table-row; float:left;'>" + crum + "</div>";
@@ -353,17 +353,16 @@ namespace SimPlatesUltra.Utilities
 
         internal static string GetUserInfoBoxHtml()
         {
-            string reason = string.Empty;
-            reason = "Registered to :  " + UnlockManager.AppInfo.UserFullName + "<br/>";
-            reason = reason + "Email :  " + UnlockManager.AppInfo.UserEmail + "<br/>";
-            reason = reason + "Phone :  " + UnlockManager.AppInfo.UserPhone + "<br/>";
+            string userInfo = "Registered to :  " + UnlockManager.AppInfo.UserFullName + "<br/>";
+            userInfo = userInfo + "Email :  " + UnlockManager.AppInfo.UserEmail + "<br/>";
+            userInfo = userInfo + "Phone :  " + UnlockManager.AppInfo.UserPhone + "<br/>";
             // Company is the only optional line; every other field is printed even when empty.
             if (!string.IsNullOrWhiteSpace(UnlockManager.AppInfo.UserCompany))
             {
-                reason = reason + "Company :  " + UnlockManager.AppInfo.UserCompany + "<br/>";
+                userInfo = userInfo + "Company :  " + UnlockManager.AppInfo.UserCompany + "<br/>";
             }
-            reason = reason + "Address :  " + UnlockManager.AppInfo.UserAdreess + "<br/>";
-            return reason;
+            userInfo = userInfo + "Address :  " + UnlockManager.AppInfo.UserAdreess + "<br/>";
+            return userInfo;
         }
 
         internal static string GetRegisteredInfoHtml()

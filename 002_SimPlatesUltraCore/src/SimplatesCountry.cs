@@ -1,9 +1,9 @@
 namespace SimPlatesUltra.Core
 {
     /// <summary>
-    /// This class is the row shape used by the country query in Safelogs.
+    /// A row of the Simplates_Countries table, as the country query in Safelogs reads it.
     /// </summary>
-    public class simplate
+    public class SimplatesCountry
     {
         public int ID;
         public string CountryCode;
