@@ -604,8 +604,7 @@ namespace SimPlatesUltra
             this.ContainerDivId = (string)dict["id"];
             string method = (string)dict["name"];
             
-            MainForm mfInstance = this;
-            mfInstance.arrayHolder = ((System.Collections.IEnumerable)dict["arguments"]).Cast<object>().Select(x => x.ToString()).ToArray();
+            this.arrayHolder = ((System.Collections.IEnumerable)dict["arguments"]).Cast<object>().Select(x => x.ToString()).ToArray();
 
             var mi = this.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
             try

@@ -411,7 +411,6 @@ namespace SimPlatesUltra.Core
         {
             string pathToFile = string.Empty;
             SimPlatesHelper.WriteLog("Call OpenPdf", LoggingLevel.Default);
-            var lFileUrl = string.Empty;
 
 
             // FindDownloads must run first because it sets isFilePdf, which decides whether to
@@ -439,7 +438,6 @@ namespace SimPlatesUltra.Core
         {
             string pathToFile = string.Empty;
             SimPlatesHelper.WriteLog("Call OpenPdf", LoggingLevel.Default);
-            var lFileUrl = string.Empty;
 
 
             var output = FindDownloads(aPlate);

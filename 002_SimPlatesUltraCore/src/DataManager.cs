@@ -136,7 +136,6 @@ namespace SimPlatesUltra.Core
         /// </summary>
         public static void AddViewCountForCountry( int CountryId )
         {
-            double secondsSince1970 = ( DateTime.UtcNow - new DateTime( 1970, 1, 1 ) ).TotalSeconds;
             // An unknown id updates no row and raises no error.
             CSDatabase.ExecuteNonQuery( "UPDATE Safelog_Countries SET ViewCount=ViewCount+1 WHERE CountryId =" + CountryId.ToString()  );
         }
@@ -146,7 +145,6 @@ namespace SimPlatesUltra.Core
         /// </summary>
         public static void AddViewCountForState( int CountryId )
         {
-            double secondsSince1970 = ( DateTime.UtcNow - new DateTime( 1970, 1, 1 ) ).TotalSeconds;
             // The id is matched against CountryStateID.
             CSDatabase.ExecuteNonQuery( "UPDATE CountryStates SET CountryStateViewCount=CountryStateViewCount+1 WHERE CountryStateID =" + CountryId.ToString() );
         }

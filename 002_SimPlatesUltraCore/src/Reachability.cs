@@ -16,7 +16,7 @@ public static class Reachability
     {
         try
         {
-            HttpWebResponse objHttpWebResponse = (HttpWebResponse)((HttpWebRequest)WebRequest.Create(pHost)).GetResponse();
+            HttpWebResponse objHttpWebResponse = (HttpWebResponse)WebRequest.Create(pHost).GetResponse();
             if (HttpStatusCode.OK == objHttpWebResponse.StatusCode)
             {
                 objHttpWebResponse.Close();

@@ -46,9 +46,7 @@ namespace SimPlatesUltra.Utilities
         /// </summary>
         public static string GetImageNameForAirport(bool isNavaid = true, bool isLocked = false)
         {
-            string imageNameForIcon = string.Empty;
-            imageNameForIcon = ((!isNavaid) ? "iconAirport.png" : "iconNavaid.png");
-            return imageNameForIcon;
+            return (!isNavaid) ? "iconAirport.png" : "iconNavaid.png";
         }
 
         public static string GetFlagCellMarkup(string clickHandlerName, string arguments, string fileName, string content, string cssClass = "tablePlatesCell")

@@ -32,7 +32,7 @@ namespace SimPlatesUltra.Core.Utilities
                     break;
                 }
                 encryptedData = encryptedData.Substring(3);
-                DecryptData = DecryptData + VisualBasicHelper.Chr((byte)iValue);
+                DecryptData = DecryptData + VisualBasicHelper.Chr(iValue);
             }
 
             return DecryptData;

@@ -13,11 +13,10 @@ namespace SimPlatesUltra.Core.Utilities
         public static string ConvertStringToHex(string asciiString)
         {
             string hex = "";
-            string tempString = asciiString;
-            for (int i = 0; i < tempString.Length; i++)
+            for (int i = 0; i < asciiString.Length; i++)
             {
-                int value = tempString[i];
-                hex += String.Format("{0:x2}", Convert.ToUInt32(value.ToString()));
+                int value = asciiString[i];
+                hex += String.Format("{0:x2}", value);
             }
             return hex;
         }
