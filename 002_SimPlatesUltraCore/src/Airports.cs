@@ -67,27 +67,27 @@ namespace SimPlatesUltra.Core
             {
                 // Looks for a state row linked to this country through Safelog_Countries. If one
                 // exists, airports carrying its code in State are included as well.
-                State[] stateName = CSDatabase.RunQuery<State>("SELECT US_State.* FROM Safelog_Countries, US_State Where Safelog_Countries.Cou1 = US_State.strName and Safelog_Countries.MasterId = "+
+                State[] linkedStates = CSDatabase.RunQuery<State>("SELECT US_State.* FROM Safelog_Countries, US_State Where Safelog_Countries.Cou1 = US_State.strName and Safelog_Countries.MasterId = "+
                     CountryId.ToString()+ " GROUP BY Safelog_Countries.MasterId  ORDER BY US_State.strName");
-				foreach (var state in stateName)
+				foreach (var state in linkedStates)
 				{
-					// Only stateName[0] is tested, so any returned row sets states.
-					if(stateName[0]!=null)
+					// Only linkedStates[0] is tested, so any returned row sets states.
+					if(linkedStates[0]!=null)
                     {
                         states = true;
                     }
 				}
-                string quer = "";
+                string whereClause = "";
                 Airport[] matches;
                 if (!states)
                 {
-                    quer = string.Format(" Where CountryID={0} and (City Like @search or FAAAirportID Like @search or ICAOAirportID Like @search or IATAAIRPORTID Like @search or strAirport Like @search)  ORDER BY strAirport", CountryId);
-                    matches = CSDatabase.RunQuery<Airport>(baseSqlQuery+quer, "@search", searchText + "%");
+                    whereClause = string.Format(" Where CountryID={0} and (City Like @search or FAAAirportID Like @search or ICAOAirportID Like @search or IATAAIRPORTID Like @search or strAirport Like @search)  ORDER BY strAirport", CountryId);
+                    matches = CSDatabase.RunQuery<Airport>(baseSqlQuery+whereClause, "@search", searchText + "%");
                 } else
                 {
-                    quer = string.Format(" Where (CountryID={0} or State = @state) and (City Like @search or FAAAirportID Like @search or ICAOAirportID Like @search or IATAAIRPORTID Like @search or strAirport Like @search)  ORDER BY strAirport", CountryId);
+                    whereClause = string.Format(" Where (CountryID={0} or State = @state) and (City Like @search or FAAAirportID Like @search or ICAOAirportID Like @search or IATAAIRPORTID Like @search or strAirport Like @search)  ORDER BY strAirport", CountryId);
                     // Only the first state row is used.
-                    matches = CSDatabase.RunQuery<Airport>(baseSqlQuery+quer, "@state", stateName[0].strCode, "@search", searchText + "%");
+                    matches = CSDatabase.RunQuery<Airport>(baseSqlQuery+whereClause, "@state", linkedStates[0].strCode, "@search", searchText + "%");
                 }
 
                 foreach (Airport airport in matches)

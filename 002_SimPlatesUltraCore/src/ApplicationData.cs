@@ -182,13 +182,13 @@ namespace SimPlatesUltra.Core
                 return new UrlAndFile(string.Empty, string.Empty);
             }
 
-            string test1 = "http";
-            string test2 = "https";
+            string httpPattern = "http";
+            string httpsPattern = "https";
             string FilePath = "";
             string PlateFolder = "";
 
             // Matches when "http" occurs anywhere in the path, not only at its start.
-            if (Regex.IsMatch(lPath, test1, RegexOptions.IgnoreCase) || Regex.IsMatch(lPath, test2, RegexOptions.IgnoreCase))
+            if (Regex.IsMatch(lPath, httpPattern, RegexOptions.IgnoreCase) || Regex.IsMatch(lPath, httpsPattern, RegexOptions.IgnoreCase))
             {
                 // Web plates are stored flat under PlatesFAA as the file name plus .piz. For
                 // example, ".../abc.pdf" gives PlatesFAA/abc.piz.
@@ -353,13 +353,13 @@ namespace SimPlatesUltra.Core
         {
             var lPath = aPlate.PathToFile;
 
-            string test1 = "http";
-            string test2 = "https";
+            string httpPattern = "http";
+            string httpsPattern = "https";
             string FilePath = "";
             string PlateFolder = "";
             
 
-            if (Regex.IsMatch(lPath, test1, RegexOptions.IgnoreCase) || Regex.IsMatch(lPath, test2, RegexOptions.IgnoreCase))
+            if (Regex.IsMatch(lPath, httpPattern, RegexOptions.IgnoreCase) || Regex.IsMatch(lPath, httpsPattern, RegexOptions.IgnoreCase))
             {
                 // Web plates are downloaded as PDF into PlatesFAA under the file name plus .pdf.
                 FilePath = Path.GetFileNameWithoutExtension(lPath.Trim().ToLowerInvariant().Replace("\\\\", "/").Replace("\\", "/")) + ".pdf";
@@ -368,10 +368,10 @@ namespace SimPlatesUltra.Core
 
                 // Path.Combine with a single argument returns it unchanged, so this is the stored
                 // address.
-                var s = System.IO.Path.Combine(lPath);
+                var webUrl = System.IO.Path.Combine(lPath);
 
                 // Uses "&" when the address already has a query string, otherwise "?".
-                return new UrlAndFile(s + (s.Contains("?") ? "&" : "?") + "ud=" + SimPlatesUltra.Core.Utilities.DauntlessHelper.EncryptData(UnlockManager.AppInfo.UserEmail)
+                return new UrlAndFile(webUrl + (webUrl.Contains("?") ? "&" : "?") + "ud=" + SimPlatesUltra.Core.Utilities.DauntlessHelper.EncryptData(UnlockManager.AppInfo.UserEmail)
                                          , System.IO.Path.Combine(PlatesRootFolder, PlateFolder, FilePath));
                 
             }
@@ -394,9 +394,9 @@ namespace SimPlatesUltra.Core
 
                 // For example, a stored path "US\ABC.PDF" gives folder "us" and file "abc.piz" or
                 // "abc.pdf" under PlatesRootUrl.
-                var sj = System.IO.Path.Combine(PlatesRootUrl, PlateFolder, FilePath);
+                var plateUrl = System.IO.Path.Combine(PlatesRootUrl, PlateFolder, FilePath);
 
-                return new UrlAndFile(sj + (sj.Contains("?") ? "&" : "?") + "ud=" + SimPlatesUltra.Core.Utilities.DauntlessHelper.EncryptData(UnlockManager.AppInfo.UserEmail)
+                return new UrlAndFile(plateUrl + (plateUrl.Contains("?") ? "&" : "?") + "ud=" + SimPlatesUltra.Core.Utilities.DauntlessHelper.EncryptData(UnlockManager.AppInfo.UserEmail)
                                         , System.IO.Path.Combine(PlatesRootFolder, PlateFolder, FilePath));
 
             }

@@ -85,8 +85,8 @@ namespace SimPlatesUltra.Core
         public static bool isCorrectDB()
         {
             // True only when the Country table has at least one row.
-            int x = CSDatabase.RunQuery<int>("Select Count(*) from Country")[0];
-            if (x == 0)
+            int countryCount = CSDatabase.RunQuery<int>("Select Count(*) from Country")[0];
+            if (countryCount == 0)
                 return false;
             return true;
         }
@@ -230,15 +230,16 @@ namespace SimPlatesUltra.Core
                     // The version is read from this temporary copy, not from the bundled file.
                     System.IO.File.Copy(assetFile, tempPath, true); // Overwrite the dest file.
 
-                    string v = string.Empty;
+                    string dataVersion = string.Empty;
                     try
                     {
                         // As a side effect, this connects CoolStorage to the temporary copy.
                         // ConnectDb() reads DataFile before connecting, so it ends on the working
                         // copy.
                         DataManager.ConnectDb(tempPath);
-                        // If connecting or reading fails, v stays empty and nothing is copied.
-                        v = UnlockManager.AppInfo.ProgramDataVersion;
+                        // If connecting or reading fails, dataVersion stays empty and nothing is
+                        // copied.
+                        dataVersion = UnlockManager.AppInfo.ProgramDataVersion;
                     }
                     catch
                     {
@@ -246,12 +247,12 @@ namespace SimPlatesUltra.Core
                     }
                     // Without a version there is no folder for the copy, and the wipe below would
                     // take the downloaded plates with it.
-                    if (v == string.Empty)
+                    if (dataVersion == string.Empty)
                     {
                         throw new Exception(string.Format("No data version could be read from \"{0}\".", assetFile));
                     }
 
-                    string destPath = System.IO.Path.Combine(System.IO.Path.Combine(SimPlatesHelper.ResourcesFolder, v),  System.IO.Path.GetFileName(assetFile));
+                    string destPath = System.IO.Path.Combine(System.IO.Path.Combine(SimPlatesHelper.ResourcesFolder, dataVersion),  System.IO.Path.GetFileName(assetFile));
 
                     // A new data version wipes the whole ResourcesFolder, including the plates
                     // folder with downloaded charts, before the new copy is placed.
